@@ -1,5 +1,11 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using Fiddler;
@@ -56,17 +62,29 @@ namespace SimpleFilter.Tests
             UI.Invoke(oAction);
         }
 
-        /// <summary>Starts a step that may open a modal dialog, without waiting for it.</summary>
+        /// <summary>
+        /// Starts a step that may open a modal dialog, without waiting for it. The step runs from a
+        /// timer tick on the UI thread, as a user's click would.
+        /// </summary>
         internal static void UiAsync(Action oAction)
         {
-            UI.BeginInvoke(oAction);
+            Ui(() =>
+            {
+                System.Windows.Forms.Timer oTimer = new System.Windows.Forms.Timer { Interval = 1 };
+                oTimer.Tick += (o, e) =>
+                {
+                    oTimer.Dispose();
+                    oAction();
+                };
+                oTimer.Start();
+            });
         }
 
         /// <summary>Waits until the condition holds on the UI thread; fails after ten seconds.</summary>
-        internal static void WaitFor(Func<bool> oCondition, string sWhat)
+        internal static void WaitFor(Func<bool> oCondition, string sWhat, bool bOnUIThread = true)
         {
             DateTime dtEnd = DateTime.Now.AddSeconds(10);
-            while (!Ui(oCondition))
+            while (!(bOnUIThread ? Ui(oCondition) : oCondition()))
             {
                 Assert.True(DateTime.Now < dtEnd, "Timed out waiting for " + sWhat);
                 Thread.Sleep(50);
@@ -81,19 +99,59 @@ namespace SimpleFilter.Tests
             return (T)arrFound[0];
         }
 
-        /// <summary>Waits for an open form with the given title and returns it.</summary>
+        /// <summary>
+        /// Waits for a shown form whose title starts with sTitle and returns it. Mono does not always
+        /// list modal forms in Application.OpenForms, so its window table is searched too.
+        /// </summary>
         internal static Form WaitForForm(string sTitle)
         {
             Form oFound = null;
+            Hashtable htWindows = (Hashtable)typeof(Form).Assembly.GetType("System.Windows.Forms.Hwnd").GetField("windows", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             WaitFor(() =>
             {
-                foreach (Form oForm in Application.OpenForms)
-                {
-                    if (oForm.Text.StartsWith(sTitle) && oForm.Visible) oFound = oForm;
-                }
+                object[] arrHwnds;
+                lock (htWindows) arrHwnds = htWindows.Values.Cast<object>().ToArray();
+                IEnumerable<Form> oForms = arrHwnds.Select(oHwnd => Control.FromHandle((IntPtr)oHwnd.GetType().GetProperty("Handle").GetValue(oHwnd)) as Form);
+                oFound = oForms.Concat(Application.OpenForms.Cast<Form>()).FirstOrDefault(oForm => oForm != null && oForm.Visible && oForm.Text.StartsWith(sTitle));
                 return oFound != null;
-            }, "a window titled " + sTitle);
+            }, "a window titled " + sTitle, false);
             return oFound;
+        }
+
+        /// <summary>Answers the open or save dialog titled sTitle with a path, or cancels it when sPath is null.</summary>
+        internal static void AnswerFileDialog(string sTitle, string sPath)
+        {
+            Form oDialog = WaitForForm(sTitle);
+            Ui(() =>
+            {
+                Control[] arrControls = oDialog.Controls.Cast<Control>().ToArray();
+                ComboBox cbxFilename = arrControls.OfType<ComboBox>().First(oCombo => oCombo.GetType() == typeof(ComboBox) && oCombo.DropDownStyle != ComboBoxStyle.DropDownList);
+                cbxFilename.Text = sPath ?? String.Empty;
+                arrControls.OfType<Button>().First(oButton => oButton.Text == ((sPath == null) ? "Cancel" : (oButton.Text == "Save") ? "Save" : "Open")).PerformClick();
+            });
+        }
+
+        /// <summary>Answers the prompt (frmPrompt, or a file name prompt) titled sTitle, or cancels it when sText is null.</summary>
+        internal static void AnswerPrompt(string sTitle, string sText)
+        {
+            Form oPrompt = WaitForForm(sTitle);
+            Ui(() =>
+            {
+                if (sText != null) Find<TextBox>(oPrompt, "txtUserResponse").Text = sText;
+                Find<Button>(oPrompt, (sText == null) ? "btnCancel" : "btnOK").PerformClick();
+            });
+        }
+
+        /// <summary>Closes the message box titled sTitle and returns its text.</summary>
+        internal static string DismissMessageBox(string sTitle)
+        {
+            Form oBox = WaitForForm(sTitle);
+            return Ui(() =>
+            {
+                string sText = (string)oBox.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oBox);
+                oBox.Close();
+                return sText;
+            });
         }
 
         internal static MenuItem MenuItem(Menu oMenu, string sText)
@@ -105,6 +163,55 @@ namespace SimpleFilter.Tests
                 if (oChild != null) return oChild;
             }
             return null;
+        }
+    }
+
+    /// <summary>
+    /// A small HTTP server on 127.0.0.1 whose answer the test sets: each request is recorded
+    /// and answered with iStatus, sContentType and sBody (and the extra headers).
+    /// </summary>
+    internal class TestServer : IDisposable
+    {
+        private readonly HttpListener oListener = new HttpListener();
+        internal readonly int iPort;
+        internal int iStatus = 200;
+        internal string sContentType = "text/plain";
+        internal string sBody = "hello";
+        internal WebHeaderCollection oExtraHeaders = new WebHeaderCollection();
+        internal readonly System.Collections.Concurrent.ConcurrentQueue<HttpListenerRequest> queRequests = new System.Collections.Concurrent.ConcurrentQueue<HttpListenerRequest>();
+
+        internal TestServer()
+        {
+            System.Net.Sockets.TcpListener oProbe = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            oProbe.Start();
+            iPort = ((IPEndPoint)oProbe.LocalEndpoint).Port;
+            oProbe.Stop();
+            oListener.Prefixes.Add("http://127.0.0.1:" + iPort + "/");
+            oListener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+        }
+
+        private void Serve()
+        {
+            while (oListener.IsListening)
+            {
+                HttpListenerContext oContext;
+                try { oContext = oListener.GetContext(); }
+                catch (Exception) { return; }
+                queRequests.Enqueue(oContext.Request);
+                byte[] arrBody = Encoding.UTF8.GetBytes(sBody);
+                oContext.Response.StatusCode = iStatus;
+                oContext.Response.ContentType = sContentType;
+                foreach (string sName in oExtraHeaders.AllKeys) oContext.Response.AddHeader(sName, oExtraHeaders[sName]);
+                oContext.Response.ContentLength64 = arrBody.Length;
+                oContext.Response.OutputStream.Write(arrBody, 0, arrBody.Length);
+                oContext.Response.Close();
+            }
+        }
+
+        public void Dispose()
+        {
+            oListener.Close();
         }
     }
 }
