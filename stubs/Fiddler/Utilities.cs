@@ -186,6 +186,10 @@ namespace Fiddler
                                 oWriter.WriteEndElement();
                             }
                             oWriter.WriteEndElement();
+                            oWriter.WriteStartElement("SessionTimers");
+                            oWriter.WriteAttributeString("FiddlerBeginRequest", XmlConvert.ToString(oS.Timers.FiddlerBeginRequest, XmlDateTimeSerializationMode.RoundtripKind));
+                            oWriter.WriteAttributeString("ServerDoneResponse", XmlConvert.ToString(oS.Timers.ServerDoneResponse, XmlDateTimeSerializationMode.RoundtripKind));
+                            oWriter.WriteEndElement();
                             oWriter.WriteEndElement();
                         }
                         WriteEntry(oZip, sName + "_m.xml", oXml.ToArray());
@@ -237,6 +241,11 @@ namespace Fiddler
                             XmlDocument oDoc = new XmlDocument();
                             oDoc.Load(new MemoryStream(arrMeta));
                             foreach (XmlElement oFlag in oDoc.GetElementsByTagName("SessionFlag")) oS.oFlags[oFlag.GetAttribute("N")] = oFlag.GetAttribute("V");
+                            foreach (XmlElement oTimers in oDoc.GetElementsByTagName("SessionTimers"))
+                            {
+                                oS.Timers.FiddlerBeginRequest = XmlConvert.ToDateTime(oTimers.GetAttribute("FiddlerBeginRequest"), XmlDateTimeSerializationMode.RoundtripKind);
+                                oS.Timers.ServerDoneResponse = XmlConvert.ToDateTime(oTimers.GetAttribute("ServerDoneResponse"), XmlDateTimeSerializationMode.RoundtripKind);
+                            }
                         }
                         oS.state = SessionStates.Done;
                         lstSessions.Add(oS);
