@@ -106,6 +106,7 @@ namespace APITesting
                     }
 
                     oLVI.Tag = new Fiddler.Session(oS);
+                    ((Fiddler.Session)oLVI.Tag)["ui-group"] = sGroup;
                     lvTests.Items.Add(oLVI);
                 }
             }
@@ -139,6 +140,7 @@ namespace APITesting
 				if (null == oGroup) oGroup = lvTests.Groups.Add(sGroup, sGroup);
 				oLVI.Group = oGroup;
 			}
+			else oLVI.Group = null;
         }
 
 

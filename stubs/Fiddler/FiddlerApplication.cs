@@ -93,6 +93,7 @@ namespace Fiddler
         [STAThread]
         public static void Main(string[] arrArgs)
         {
+            Application.EnableVisualStyles();
             Startup(arrArgs);
             Application.Run(UI);
         }
