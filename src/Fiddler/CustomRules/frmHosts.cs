@@ -88,7 +88,11 @@ namespace HostsFile
         private void btnOk_Click(object sender, EventArgs e)
         {
             int idx = _FindFirstBadLine();
-            if (-1 == idx) return;
+            if (-1 == idx)
+            {
+                this.DialogResult = DialogResult.OK;
+                return;
+            }
             MessageBox.Show(string.Format("The rule on line #{0} is invalid.\n\nRules MUST contain " +
                        "two (or three) tokens separated by whitespace.\n\nRules may " +
                        "specify IPs or Hostnames (and optionally port) but MUST NOT " +
@@ -120,7 +124,6 @@ namespace HostsFile
             // btnOk
             // 
             this.btnOk.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.btnOk.Location = new System.Drawing.Point(424, 236);
             this.btnOk.Name = "btnOk";
             this.btnOk.Size = new System.Drawing.Size(75, 23);
