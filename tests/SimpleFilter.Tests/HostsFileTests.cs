@@ -51,7 +51,7 @@ namespace SimpleFilter.Tests
                 Host.Find<CheckBox>(oForm, "cbEnable").Checked = bEnable;
             });
             Host.UiAsync(() => Host.Find<Button>(oForm, "btnOk").PerformClick());
-            Host.WaitFor(() => !oForm.Visible, "the dialog to close");
+            Host.WaitFor(() => oForm.IsDisposed, "the dialog to close");
             Host.WaitFor(() => Host.MenuItem(Host.UI.mnuTools, "HOSTS...").Checked == bEnable, "the menu item's check");
         }
 
@@ -108,7 +108,7 @@ namespace SimpleFilter.Tests
             Assert.True(Host.Ui(() => oForm.Visible), "a bad rule keeps the dialog open");
 
             Host.Ui(() => Host.Find<Button>(oForm, "btnCancel").PerformClick());
-            Host.WaitFor(() => !oForm.Visible, "the dialog to close");
+            Host.WaitFor(() => oForm.IsDisposed, "the dialog to close");
             Assert.Equal("127.0.0.1  saved.example.test\r\n", File.ReadAllText(sHostsFile));
             Assert.False(FiddlerApplication.Prefs.GetBoolPref(S_PREF, false));
 
@@ -122,7 +122,7 @@ namespace SimpleFilter.Tests
                 Host.Find<CheckBox>(oForm, "cbEnable").Checked = false;
                 Host.Find<Button>(oForm, "btnCancel").PerformClick();
             });
-            Host.WaitFor(() => !oForm.Visible, "the dialog to close");
+            Host.WaitFor(() => oForm.IsDisposed, "the dialog to close");
             Assert.True(FiddlerApplication.Prefs.GetBoolPref(S_PREF, false));
             SaveRules("# none", false);
             Assert.False(FiddlerApplication.Prefs.GetBoolPref(S_PREF, true));
@@ -213,7 +213,7 @@ namespace SimpleFilter.Tests
                 Host.Find<CheckBox>(oForm, "cbEnable").Checked = false;
                 Host.Find<Button>(oForm, "btnOk").PerformClick();
             });
-            Host.WaitFor(() => !oForm.Visible, "the dialog to close");
+            Host.WaitFor(() => oForm.IsDisposed, "the dialog to close");
             Assert.Equal(sGood, String.Join("\r\n", File.ReadAllLines(sHostsFile)));
         }
 
