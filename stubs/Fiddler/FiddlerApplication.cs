@@ -94,6 +94,7 @@ namespace Fiddler
         public static void Main(string[] arrArgs)
         {
             Application.EnableVisualStyles();
+            Application.ThreadException += (o, e) => ReportException(e.Exception, "Extension Error");
             Startup(arrArgs);
             Application.Run(UI);
         }

@@ -27,7 +27,7 @@ namespace Fiddler
                 TextBox txtUserResponse = new TextBox { Name = "txtUserResponse", Text = sDefault, Dock = DockStyle.Top };
                 Button btnOK = new Button { Name = "btnOK", Text = "OK", DialogResult = DialogResult.OK, Dock = DockStyle.Bottom };
                 Button btnCancel = new Button { Name = "btnCancel", Text = "Cancel", DialogResult = DialogResult.Cancel, Dock = DockStyle.Bottom };
-                oPrompt.Controls.Add(new Label { Text = sPrompt, Dock = DockStyle.Fill });
+                oPrompt.Controls.Add(new Label { Text = sPrompt, Dock = DockStyle.Fill, UseMnemonic = false });
                 oPrompt.Controls.Add(txtUserResponse);
                 oPrompt.Controls.Add(btnOK);
                 oPrompt.Controls.Add(btnCancel);
