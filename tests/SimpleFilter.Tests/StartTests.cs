@@ -13,7 +13,7 @@ namespace SimpleFilter.Tests
             {
                 Assert.Contains("Filters", Host.UI.tabsViews.TabPages.Cast<TabPage>().Select(oPage => oPage.Text));
                 Assert.NotNull(Host.MenuItem(Host.UI.Menu, "AutoSave"));
-                Assert.NotNull(Host.MenuItem(Host.UI.Menu, "API&Test".Replace("&", "")));
+                Assert.NotNull(Host.MenuItem(Host.UI.Menu, "APITest"));
                 Assert.NotNull(Host.MenuItem(Host.UI.mnuTools, "HOSTS..."));
                 Assert.NotNull(Host.MenuItem(Host.UI.mnuTools, "New Session Clipboard..."));
             });
