@@ -142,16 +142,19 @@ namespace SimpleFilter.Tests
             });
         }
 
-        /// <summary>Closes the message box titled sTitle and returns its text.</summary>
+        /// <summary>Closes the message box titled sTitle, waits until its Show has returned, and returns its text.</summary>
         internal static string DismissMessageBox(string sTitle)
         {
             Form oBox = WaitForForm(sTitle);
-            return Ui(() =>
+            string sMessage = Ui(() =>
             {
                 string sText = (string)oBox.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(oBox);
                 oBox.Close();
                 return sText;
             });
+            FieldInfo fiModal = typeof(Form).GetField("is_modal", BindingFlags.NonPublic | BindingFlags.Instance);
+            WaitFor(() => !(bool)fiModal.GetValue(oBox), "the message box to return", false);
+            return sMessage;
         }
 
         internal static MenuItem MenuItem(Menu oMenu, string sText)
