@@ -143,18 +143,23 @@ namespace Fiddler
         /// <summary>Shows an open dialog; null when cancelled.</summary>
         public static string ObtainOpenFilename(string sDialogTitle, string sFilter, string sInitialDirectory = null)
         {
-            using (OpenFileDialog dlgOpen = new OpenFileDialog { Title = sDialogTitle, Filter = sFilter, InitialDirectory = sInitialDirectory })
-            {
-                return (dlgOpen.ShowDialog(FiddlerApplication.UI) == DialogResult.OK) ? dlgOpen.FileName : null;
-            }
+            return ObtainFilename(new OpenFileDialog(), sDialogTitle, sFilter, sInitialDirectory);
         }
 
         /// <summary>Shows a save dialog; null when cancelled.</summary>
         public static string ObtainSaveFilename(string sDialogTitle, string sFilter, string sInitialDirectory = null)
         {
-            using (SaveFileDialog dlgSave = new SaveFileDialog { Title = sDialogTitle, Filter = sFilter, InitialDirectory = sInitialDirectory })
+            return ObtainFilename(new SaveFileDialog(), sDialogTitle, sFilter, sInitialDirectory);
+        }
+
+        private static string ObtainFilename(FileDialog dlgFile, string sDialogTitle, string sFilter, string sInitialDirectory)
+        {
+            using (dlgFile)
             {
-                return (dlgSave.ShowDialog(FiddlerApplication.UI) == DialogResult.OK) ? dlgSave.FileName : null;
+                dlgFile.Title = sDialogTitle;
+                dlgFile.Filter = sFilter;
+                dlgFile.InitialDirectory = sInitialDirectory;
+                return (dlgFile.ShowDialog(FiddlerApplication.UI) == DialogResult.OK) ? dlgFile.FileName : null;
             }
         }
 

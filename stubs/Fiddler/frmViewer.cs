@@ -93,22 +93,19 @@ namespace Fiddler
         /// <summary>The Sessions in the Web Sessions list.</summary>
         public Session[] GetAllSessions()
         {
-            return OnUIThread(() =>
-            {
-                List<Session> lstSessions = new List<Session>();
-                foreach (ListViewItem oLVI in lvSessions.Items) lstSessions.Add((Session)oLVI.Tag);
-                return lstSessions.ToArray();
-            });
+            return OnUIThread(() => SessionsOf(lvSessions.Items));
         }
 
         public Session[] GetSelectedSessions()
         {
-            return OnUIThread(() =>
-            {
-                List<Session> lstSessions = new List<Session>();
-                foreach (ListViewItem oLVI in lvSessions.SelectedItems) lstSessions.Add((Session)oLVI.Tag);
-                return lstSessions.ToArray();
-            });
+            return OnUIThread(() => SessionsOf(lvSessions.SelectedItems));
+        }
+
+        private static Session[] SessionsOf(System.Collections.IEnumerable oItems)
+        {
+            List<Session> lstSessions = new List<Session>();
+            foreach (ListViewItem oLVI in oItems) lstSessions.Add((Session)oLVI.Tag);
+            return lstSessions.ToArray();
         }
 
         /// <summary>Lists the Sessions, except those flagged ui-hide.</summary>
@@ -137,26 +134,26 @@ namespace Fiddler
         /// <summary>Redraws the rows of the Sessions, dropping those now flagged ui-hide.</summary>
         public void RefreshRange(Session[] arrSessions)
         {
-            OnUIThread(() =>
+            ForEachRowOf(arrSessions, oLVI =>
             {
-                HashSet<Session> setSessions = new HashSet<Session>(arrSessions);
-                foreach (ListViewItem oLVI in new System.Collections.ArrayList(lvSessions.Items))
-                {
-                    if (!setSessions.Contains((Session)oLVI.Tag)) continue;
-                    if (((Session)oLVI.Tag)["ui-hide"] != null) oLVI.Remove();
-                    else Redraw(oLVI);
-                }
+                if (((Session)oLVI.Tag)["ui-hide"] != null) oLVI.Remove();
+                else Redraw(oLVI);
             });
         }
 
         public void actRemoveRange(Session[] arrSessions)
+        {
+            ForEachRowOf(arrSessions, oLVI => oLVI.Remove());
+        }
+
+        private void ForEachRowOf(Session[] arrSessions, Action<ListViewItem> oAction)
         {
             OnUIThread(() =>
             {
                 HashSet<Session> setSessions = new HashSet<Session>(arrSessions);
                 foreach (ListViewItem oLVI in new System.Collections.ArrayList(lvSessions.Items))
                 {
-                    if (setSessions.Contains((Session)oLVI.Tag)) oLVI.Remove();
+                    if (setSessions.Contains((Session)oLVI.Tag)) oAction(oLVI);
                 }
             });
         }
