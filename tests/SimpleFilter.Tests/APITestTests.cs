@@ -3,7 +3,6 @@ using System.Drawing;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 using Fiddler;
@@ -45,14 +44,9 @@ namespace SimpleFilter.Tests
             return lv;
         }
 
-        private static void Raise(Control oControl, string sMethod, EventArgs oArgs)
-        {
-            typeof(Control).GetMethod(sMethod, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oControl, new object[] { oArgs });
-        }
-
         private static void Key(ListView lv, Keys oKey, bool bAsync = false)
         {
-            (bAsync ? (Action<Action>)Host.UiAsync : Host.Ui)(() => { Raise(lv, "OnKeyDown", new KeyEventArgs(oKey)); Raise(lv, "OnKeyUp", new KeyEventArgs(oKey)); });
+            (bAsync ? (Action<Action>)Host.UiAsync : Host.Ui)(() => { Host.Raise(lv, "OnKeyDown", new KeyEventArgs(oKey)); Host.Raise(lv, "OnKeyUp", new KeyEventArgs(oKey)); });
         }
 
         /// <summary>Opens the context menu, as a right click does.</summary>
@@ -80,7 +74,7 @@ namespace SimpleFilter.Tests
             {
                 Rectangle rcItem = (iOnItem < 0) ? new Rectangle(0, lv.Height - 10, 5, 5) : lv.Items[iOnItem].Bounds;
                 Point pt = lv.PointToScreen(new Point(rcItem.X + 5, rcItem.Y + rcItem.Height / 2));
-                Raise(lv, "OnDragDrop", new DragEventArgs(new DataObject("Fiddler.Session[]", arrSessions), 0, pt.X, pt.Y, DragDropEffects.Copy, DragDropEffects.Copy));
+                Host.Raise(lv, "OnDragDrop", new DragEventArgs(new DataObject("Fiddler.Session[]", arrSessions), 0, pt.X, pt.Y, DragDropEffects.Copy, DragDropEffects.Copy));
             });
         }
 
@@ -105,11 +99,6 @@ namespace SimpleFilter.Tests
         {
             return Host.Ui(() => lv.Items.Cast<ListViewItem>().Select(oLVI => (iColumn == -2) ? oLVI.Group?.Name
                 : (iColumn == -1) ? oLVI.SubItems[2].Text.Substring(18) : oLVI.SubItems[iColumn].Text).ToArray());
-        }
-
-        private static void Select(ListView lv, params int[] arrIndexes)
-        {
-            Host.Ui(() => lv.Items.Cast<ListViewItem>().ToList().ForEach(oLVI => oLVI.Selected = arrIndexes.Contains(oLVI.Index)));
         }
 
         private static void RemoveSessions(TestServer oServer)
@@ -165,7 +154,7 @@ namespace SimpleFilter.Tests
 
             Click(lv, "miSaveAll", true);
             Host.AnswerFileDialog("Save TestList", sFolder + "all.saz");
-            Select(lv, 1);
+            Host.Select(lv, 1);
             Click(lv, "miSaveSelected", true);
             Host.AnswerFileDialog("Save TestList", sFolder + "selected.saz");
             Host.WaitFor(() => File.Exists(sFolder + "selected.saz"), "the saved test list", false);
@@ -197,7 +186,7 @@ namespace SimpleFilter.Tests
                 Assert.Equal(new[] { "PASS", "PASS" }, Run(lv, () => Menu(lv, "miRunFailedTests").PerformClick()));
                 Assert.Equal(new[] { "/ok", "/missing", "/missing" }, oServer.queRequests.Select(oR => oR.RawUrl));
 
-                Select(lv, 0);
+                Host.Select(lv, 0);
                 Assert.Equal(new[] { "FAIL", "PASS" }, Run(lv, () => Key(lv, Keys.R)));
                 oServer.iStatus = 200;
                 Assert.Equal(new[] { "PASS", "PASS" }, Run(lv, () => Menu(lv, "miRunThisTest").PerformClick()));
@@ -247,7 +236,7 @@ namespace SimpleFilter.Tests
             using (TestServer oServer = new TestServer())
             {
                 Drop(lv, -1, Baseline(oServer.iPort, "/on", "{CODE}"), Baseline(oServer.iPort, "/off", "{CODE}"));
-                Select(lv, 1);
+                Host.Select(lv, 1);
                 Key(lv, Keys.Space);
                 Assert.Equal(new[] { "PASS", "" }, Run(lv));
                 Assert.Equal(new[] { "/on" }, oServer.queRequests.Select(oR => oR.RawUrl));
@@ -261,7 +250,7 @@ namespace SimpleFilter.Tests
             ListView lv = Open();
             Drop(lv, -1, Baseline(1, "/a", null), Baseline(1, "/b", null));
             Func<string, bool> IsEnabled = sName => Menu(lv, sName).Enabled;
-            Select(lv);
+            Host.Select(lv);
             Assert.Equal(new[] { false, true, true }, new[] { "miSetComment", "miSaveTestList", "miLoadTestList" }.Select(IsEnabled));
             Key(lv, Keys.Control | Keys.A);
             Assert.Equal(new[] { true, true, false, false }, new[] { "miRunThisTest", "miClone", "miExamineTest", "miPromote" }.Select(IsEnabled));
@@ -275,7 +264,7 @@ namespace SimpleFilter.Tests
             Key(lv, Keys.G, true);
             Host.AnswerPrompt("Name Test Group", "Smoke");
             Host.WaitFor(() => lv.Items[0].Group?.Name == "Smoke", "the group");
-            Select(lv, 1);
+            Host.Select(lv, 1);
             Click(lv, "miSetGroup", true);
             Host.AnswerPrompt("Name Test Group", "");
             Host.WaitFor(() => lv.Items[1].Group == null, "the group removed");
@@ -287,10 +276,10 @@ namespace SimpleFilter.Tests
             Key(lv, Keys.D);
             Click(lv, "miClone");
             Assert.Equal(new[] { "/a", "/b", "/b", "/b" }, Column(lv, -1));
-            Select(lv, 0, 2);
+            Host.Select(lv, 0, 2);
             Key(lv, Keys.Delete);
             Assert.Equal(new[] { "both", "both" }, Column(lv, 5));
-            Select(lv, 0);
+            Host.Select(lv, 0);
             Click(lv, "miExamineTest");
             Form frmInspect = Host.WaitForForm("Session #");
             Assert.Contains("GET http://127.0.0.1:1/b", Host.Ui(() => Host.Find<TextBox>(frmInspect, "txtRaw").Text));
@@ -307,7 +296,7 @@ namespace SimpleFilter.Tests
             Func<bool, string> Order = bGrouped => Host.Ui(() => String.Join(" ", (bGrouped ? lv.Groups["G"].Items : lv.Items).Cast<ListViewItem>()
                 .Where(oLVI => bGrouped || oLVI.Group == null).Select(oLVI => oLVI.SubItems[2].Text.Substring(19))));
 
-            Select(lv, 4);
+            Host.Select(lv, 4);
             Key(lv, Keys.Oemplus);
             Assert.Equal("g1 g3 g2", Order(true));
             Key(lv, Keys.Add);
@@ -318,7 +307,7 @@ namespace SimpleFilter.Tests
             Assert.Equal("g1 g3 g2", Order(true));
             Assert.Equal("u1 u2", Order(false));
 
-            Select(lv, 0);
+            Host.Select(lv, 0);
             Key(lv, Keys.Subtract);
             Assert.Equal("u2 u1", Order(false));
             Click(lv, "miPromote");

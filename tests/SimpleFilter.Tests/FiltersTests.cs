@@ -21,7 +21,6 @@ namespace SimpleFilter.Tests
         private static TabPage Page => Host.UI.tabsViews.TabPages.Cast<TabPage>().Last(oPage => oPage.Text == "Filters");
         private static T C<T>(string sName) where T : Control => Host.Find<T>(Page, sName);
         private static string Log => Host.Ui(() => Host.Find<TextBox>(Host.UI, "txtLog").Text);
-        private static void Raise(object oTarget, string sMethod) => oTarget.GetType().GetMethod(sMethod, NonPublic).Invoke(oTarget, new object[] { EventArgs.Empty });
 
         public FiltersTests()
         {
@@ -169,7 +168,7 @@ namespace SimpleFilter.Tests
                 string sServer = "http://127.0.0.1:" + oServer.iPort;
                 Set("cbEnable", true, "cbxHostAction", 1, "txtHostList", "example.com; tools.example");
                 Host.Ui(() => Assert.True(C<Label>("lblUnsaved").Visible && SimpleFilter.oFilters.hlHosts.ToString() == ""));
-                Host.Ui(() => Raise(C<Label>("lblUnsaved"), "OnClick"));    // "Changes not yet saved."
+                Host.Ui(() => Host.Raise(C<Label>("lblUnsaved"), "OnClick", EventArgs.Empty));    // "Changes not yet saved."
                 Set("cbURLNotContains", true, "txtURLNotContains", "/private", "cbFlagRequestHeader", true, "txtFlagRequestHeader", "X-Flag",
                     "cbDeleteRequestHeader", true, "txtDeleteRequestHeader", "X-Remove", "cbSetRequestHeader", true, "txtSetRequestHeader", "X-Set: 1",
                     "cbBreakPost", true, "cbProcessFilter", true);
@@ -177,12 +176,12 @@ namespace SimpleFilter.Tests
                 {
                     Assert.True(!C<Label>("lblUnsaved").Visible && C<TextBox>("txtSetRequestHeaderValue").Text == "1");
                     ComboBox cbxProcessID = C<ComboBox>("cbxProcessID");
-                    Raise(cbxProcessID, "OnDropDown");
+                    Host.Raise(cbxProcessID, "OnDropDown", EventArgs.Empty);
                     string sOwn = Process.GetCurrentProcess().ProcessName + ":" + Process.GetCurrentProcess().Id;
                     foreach (int iItem in new[] { cbxProcessID.Items.Cast<string>().ToList().FindIndex(sItem => sItem.Split(' ')[0] == sOwn), 0 })
                     {
                         cbxProcessID.SelectedIndex = iItem;    // this process, then "(Unknown / Remote Processes)"
-                        Raise(cbxProcessID, "OnSelectionChangeCommitted");
+                        Host.Raise(cbxProcessID, "OnSelectionChangeCommitted", EventArgs.Empty);
                         Assert.Equal((iItem == 0) ? 0 : Process.GetCurrentProcess().Id, SimpleFilter.oFilters.iShowOnlyPID);
                     }
                 });

@@ -157,6 +157,22 @@ namespace SimpleFilter.Tests
             return sMessage;
         }
 
+        /// <summary>Raises a control's event as WinForms does, through its protected On... method; call it on the UI thread.</summary>
+        internal static void Raise(Control oControl, string sMethod, EventArgs oArgs)
+        {
+            oControl.GetType().GetMethod(sMethod, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(oControl, new object[] { oArgs });
+        }
+
+        /// <summary>Selects exactly the rows at the given indexes, as a user's clicks do.</summary>
+        internal static ListView Select(ListView lvList, params int[] arrIndexes)
+        {
+            Ui(() =>
+            {
+                foreach (ListViewItem oLVI in lvList.Items) oLVI.Selected = arrIndexes.Contains(oLVI.Index);
+            });
+            return lvList;
+        }
+
         internal static MenuItem MenuItem(Menu oMenu, string sText)
         {
             foreach (MenuItem oItem in oMenu.MenuItems)

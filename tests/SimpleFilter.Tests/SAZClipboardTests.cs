@@ -97,7 +97,7 @@ namespace SimpleFilter.Tests
             WithClipboard((oForm, lvClip) =>
             {
                 LoadSaz(oForm, "three", NewSessions("GET http://example.test/1", "GET http://example.test/2", "GET http://example.test/3"));
-                Press(Select(lvClip, 0, 2), Keys.Delete);
+                Press(Host.Select(lvClip, 0, 2), Keys.Delete);
                 Assert.Equal(new[] { "GET|http|example.test|/2|name=value|" }, Rows(lvClip));
                 Press(lvClip, Keys.Control | Keys.X);
                 Assert.Empty(Rows(lvClip));
@@ -112,8 +112,8 @@ namespace SimpleFilter.Tests
             WithClipboard((oForm, lvClip) =>
             {
                 Drop(lvClip, new DataObject("Fiddler.Session[]", arrSessions));
-                Select(lvClip, 1, 2);
-                foreach (Action oOpen in new Action[] { () => Press(lvClip, Keys.Return), () => Raise(lvClip, "OnDoubleClick", EventArgs.Empty) })
+                Host.Select(lvClip, 1, 2);
+                foreach (Action oOpen in new Action[] { () => Press(lvClip, Keys.Return), () => Host.Ui(() => Host.Raise(lvClip, "OnDoubleClick", EventArgs.Empty)) })
                 {
                     oOpen();
                     Form oInspector = Host.WaitForForm("Session #" + arrSessions[1].id + " - http://example.test/2");
@@ -136,7 +136,7 @@ namespace SimpleFilter.Tests
                     WithClipboard((oForm, lvClip) =>
                     {
                         Drop(lvClip, new DataObject("Fiddler.Session[]", NewSessions("GET " + sUrl + "skip", "POST " + sUrl + "one", "GET " + sUrl + "two")));
-                        Press(Select(lvClip, 1, 2), Keys.R);
+                        Press(Host.Select(lvClip, 1, 2), Keys.R);
                         Host.WaitFor(() => (arrNew = Host.UI.GetAllSessions().Where(oS => oS.fullUrl.StartsWith(sUrl) && oS.state == SessionStates.Done).ToArray()).Length == 2, "the re-issued sessions");
                         Assert.Equal(new[] { "GET /two", "POST /one" }, oServer.queRequests.Select(oReq => oReq.HttpMethod + " " + oReq.Url.PathAndQuery).OrderBy(s => s));
                         Assert.All(arrNew, oS => Assert.Equal(200, oS.responseCode));
@@ -161,7 +161,7 @@ namespace SimpleFilter.Tests
                 Host.Ui(() => tsbPin.PerformClick());
                 Assert.False(Host.Ui(() => oForm.TopMost));
                 Drop(lvClip, new DataObject("Fiddler.Session[]", arrSessions));
-                object oCarried = DragOut(Select(lvClip, 1));
+                object oCarried = DragOut(Host.Select(lvClip, 1));
                 Assert.Equal(new[] { arrSessions[1] }, new DataObject(oCarried).GetData("Fiddler.Session[]"));
             });
         }
@@ -199,7 +199,7 @@ namespace SimpleFilter.Tests
             WithClipboard((oForm, lvClip) =>
             {
                 Drop(lvClip, new DataObject("Fiddler.Session[]", NewSessions("GET http://example.test/1")));
-                Press(Select(lvClip), Keys.Delete);
+                Press(Host.Select(lvClip), Keys.Delete);
                 Assert.Single(Rows(lvClip));
             });
         }
@@ -248,29 +248,20 @@ namespace SimpleFilter.Tests
             return Host.Ui(() => lvList.Items.Cast<ListViewItem>().Select(oLVI => String.Join("|", oLVI.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(oSub => oSub.Text))).ToArray());
         }
 
-        private static ListView Select(ListView lvClip, params int[] arrRows)
-        {
-            Host.Ui(() => { foreach (ListViewItem oLVI in lvClip.Items) oLVI.Selected = arrRows.Contains(oLVI.Index); });
-            return lvClip;
-        }
-
-        /// <summary>Raises a control's event as WinForms does, through its protected On... method.</summary>
-        private static void Raise(Control oControl, string sMethod, object oArgs)
-        {
-            Host.Ui(() => oControl.GetType().GetMethod(sMethod, NonPublic).Invoke(oControl, new object[] { oArgs }));
-        }
-
         private static void Press(ListView lvList, Keys eKeys)
         {
-            Raise(lvList, "OnKeyDown", new KeyEventArgs(eKeys));
+            Host.Ui(() => Host.Raise(lvList, "OnKeyDown", new KeyEventArgs(eKeys)));
         }
 
         /// <summary>Drags over the list and drops there; returns the effect the list offered on entering.</summary>
         private static DragDropEffects Drop(ListView lvList, IDataObject oData)
         {
             DragEventArgs oArgs = new DragEventArgs(oData, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.None);
-            Raise(lvList, "OnDragEnter", oArgs);
-            Raise(lvList, "OnDragDrop", oArgs);
+            Host.Ui(() =>
+            {
+                Host.Raise(lvList, "OnDragEnter", oArgs);
+                Host.Raise(lvList, "OnDragDrop", oArgs);
+            });
             return oArgs.Effect;
         }
 
