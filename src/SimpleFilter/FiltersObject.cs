@@ -102,7 +102,7 @@ namespace SimpleFilter
 
         private FieldInfo[] GetSettings()
         {
-            return Array.FindAll(GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic), oField => oField.Name != "_bFilterListIsDirty");
+            return Array.FindAll(GetType().GetFields(BindingFlags.Instance | BindingFlags.NonPublic), oField => oField.Name != "_bFilterListIsDirty" && oField.Name != "bShowOnlyPID" && oField.Name != "iShowOnlyPID");
         }
 
         /// <summary>

@@ -139,12 +139,21 @@ namespace SimpleFilter.Tests
             string sFile = CONFIG.GetPath("Filters") + "LastSession.ffx", sCarried = "[FILTERS] Previously enabled filters have been carried over";
             try
             {
-                Set("cbEnable", true, "cbHide304", true);
-                Host.Ui(() => Assert.Equal("checked", Page.ImageKey));
+                Set("cbEnable", true, "cbHide304", true, "cbProcessFilter", true);
+                Host.Ui(() =>
+                {
+                    ComboBox cbxProcessID = C<ComboBox>("cbxProcessID");
+                    Host.Raise(cbxProcessID, "OnDropDown", EventArgs.Empty);
+                    cbxProcessID.SelectedIndex = 0;    // "(Unknown / Remote Processes)"
+                    Host.Raise(cbxProcessID, "OnSelectionChangeCommitted", EventArgs.Empty);
+                    Assert.Equal("checked", Page.ImageKey);
+                });
+                Assert.Equal("FiltersTab>HideProcess", Pass(Make("", "", "chrome:5678"))["ui-hide"]);
                 Restart();
                 Assert.True(File.Exists(sFile) && Log.Contains(sCarried));
-                Host.Ui(() => Assert.True(C<CheckBox>("cbEnable").Checked && C<CheckBox>("cbHide304").Checked && Page.ImageKey == "checked"));
+                Host.Ui(() => Assert.True(C<CheckBox>("cbEnable").Checked && C<CheckBox>("cbHide304").Checked && !C<CheckBox>("cbProcessFilter").Checked && Page.ImageKey == "checked"));
                 Assert.NotNull(Pass(Make("", "304 Not Modified"))["ui-hide"]);
+                Assert.Null(Pass(Make("", "", "chrome:5678"))["ui-hide"]);    // a process id lasts only as long as its process
 
                 FiddlerApplication.Prefs.SetBoolPref("fiddler.filters.ResetOnRestart", true);
                 int iLogLength = Log.Length;
