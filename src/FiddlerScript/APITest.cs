@@ -626,7 +626,6 @@ namespace APITesting
 
         private void actHistoryRemoveSelected()
         {
-            lvTests.BeginUpdate();
             foreach (var oSess in lvTests.SelectedItems)
             {
                 ((ListViewItem)oSess).Remove();
@@ -634,7 +633,6 @@ namespace APITesting
 
             if (lvTests.FocusedItem != null)
                 lvTests.FocusedItem.Selected = true;
-            lvTests.EndUpdate();
 
             if (0 == lvTests.Items.Count)
             {

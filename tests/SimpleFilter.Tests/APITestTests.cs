@@ -157,8 +157,9 @@ namespace SimpleFilter.Tests
             Host.Select(lv, 1);
             Click(lv, "miSaveSelected", true);
             Host.AnswerFileDialog("Save TestList", sFolder + "selected.saz");
-            Host.WaitFor(() => File.Exists(sFolder + "selected.saz"), "the saved test list", false);
-            Assert.Equal(new[] { "GET http://127.0.0.1:1/b" }, Utilities.ReadSessionArchive(sFolder + "selected.saz", false).Select(oT => oT.RequestMethod + " " + oT.fullUrl));
+            Session[] arrSaved = null;
+            Host.WaitFor(() => (arrSaved = Utilities.ReadSessionArchive(sFolder + "selected.saz", false)) != null, "the saved test list", false);    // whole, not half written
+            Assert.Equal(new[] { "GET http://127.0.0.1:1/b" }, arrSaved.Select(oT => oT.RequestMethod + " " + oT.fullUrl));
 
             Open();
             Click(lv, "miLoadTestList", true);
@@ -284,6 +285,23 @@ namespace SimpleFilter.Tests
             Form frmInspect = Host.WaitForForm("Session #");
             Assert.Contains("GET http://127.0.0.1:1/b", Host.Ui(() => Host.Find<TextBox>(frmInspect, "txtRaw").Text));
             Host.Ui(frmInspect.Close);
+        }
+
+        [Fact]
+        public void DeleteWhileGroupsShowRemovesTheSelectedTestsAndTheHostLives()
+        {
+            ListView lv = Open();
+            Drop(lv, -1, Baseline(1, "/a", null), Baseline(1, "/b", null), Baseline(1, "/c", null));
+            Host.Select(lv, 0);
+            Key(lv, Keys.G, true);
+            Host.AnswerPrompt("Name Test Group", "grp");
+            Host.WaitFor(() => lv.Items[0].Group?.Name == "grp", "the group");
+            Host.Ui(() => Host.Select(lv, 1, 2).FocusedItem = lv.Items[2]);    // click /b, Ctrl+click /c
+            Key(lv, Keys.Delete);
+            Host.Ui(() => { lv.Refresh(); Application.DoEvents(); });    // the paint that follows the key
+            Assert.True(Host.UI.BeginInvoke((Action)lv.Refresh).AsyncWaitHandle.WaitOne(5000), "the host's UI thread is gone");
+            Assert.Equal(new[] { "/a" }, Column(lv, -1));
+            Assert.Equal(new[] { "grp" }, Column(lv, -2));
         }
 
         [Fact]
