@@ -40,6 +40,7 @@ namespace Fiddler
         /// <summary>Builds the main window, loads the extension assemblies and the .saz files named in arrArgs, and calls OnLoad.</summary>
         public static void Startup(string[] arrArgs)
         {
+            Application.EnableVisualStyles();    // ListView groups show only with visual styles
             UI = new frmViewer();
             IntPtr hWnd = UI.Handle;
             List<string> lstFolders = new List<string>();
@@ -93,7 +94,6 @@ namespace Fiddler
         [STAThread]
         public static void Main(string[] arrArgs)
         {
-            Application.EnableVisualStyles();
             Application.ThreadException += (o, e) => ReportException(e.Exception, "Extension Error");
             Startup(arrArgs);
             Application.Run(UI);

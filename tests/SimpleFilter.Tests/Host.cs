@@ -37,7 +37,6 @@ namespace SimpleFilter.Tests
                         ManualResetEvent oReady = new ManualResetEvent(false);
                         Thread oThread = new Thread(() =>
                         {
-                            Application.EnableVisualStyles();    // as the host's Main does: ListView groups show only with visual styles
                             FiddlerApplication.Startup(new string[] { typeof(SimpleFilter).Assembly.Location, typeof(Host).Assembly.Location });
                             FiddlerApplication.UI.Load += (o, e) => oReady.Set();
                             Application.Run(FiddlerApplication.UI);
