@@ -549,6 +549,10 @@ namespace SimpleFilter
                     catch
                     {
                     }
+                    finally
+                    {
+                        oProc.Dispose();
+                    }
                 }
             }
             catch

@@ -66,17 +66,23 @@ namespace SimpleFilter
 
         /// <summary>
         /// An entry REGEX:x matches when x matches the full URL, EXACT:x when the full URL is x,
-        /// any other entry when the URL contains it, ignoring case.
+        /// any other entry when the URL contains it, ignoring case. A malformed REGEX: entry matches nothing.
         /// </summary>
         private static bool AnyURLMatches(string[] arrEntries, string sURL)
         {
             foreach (string sEntry in arrEntries)
             {
-                if (sEntry.OICStartsWith("REGEX:") ? Regex.IsMatch(sURL, sEntry.Substring(6))
-                    : sEntry.OICStartsWith("EXACT:") ? (sURL == sEntry.Substring(6))
-                    : sURL.OICContains(sEntry))
+                try
                 {
-                    return true;
+                    if (sEntry.OICStartsWith("REGEX:") ? Regex.IsMatch(sURL, sEntry.Substring(6))
+                        : sEntry.OICStartsWith("EXACT:") ? (sURL == sEntry.Substring(6))
+                        : sURL.OICContains(sEntry))
+                    {
+                        return true;
+                    }
+                }
+                catch (ArgumentException)
+                {
                 }
             }
             return false;

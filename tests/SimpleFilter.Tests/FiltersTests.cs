@@ -265,7 +265,8 @@ namespace SimpleFilter.Tests
             Check(sShow + "/x,api|GET http://A.example/API/1|||", sShow + "/x|GET http://A.example/API/1|||ShowOnlyURL", sHide + "api|GET http://A.example/API/1|||HideURL",
                 sShow + @"REGEX:^http://a\.example/\d+$|GET http://a.example/42|||", sShow + @"REGEX:^http://a\.example/\d+$|GET http://a.example/x42|||ShowOnlyURL",
                 sHide + @"REGEX:\d$|GET http://a.example/42|||HideURL", sShow + "EXACT:http://a.example/||||", sShow + "EXACT:http://a.example/|GET http://a.example/more|||ShowOnlyURL",
-                sHide + "EXACT:http://a.example/||||HideURL", sHide + "EXACT:http://a.example/|GET http://a.example/more|||");
+                sHide + "EXACT:http://a.example/||||HideURL", sHide + "EXACT:http://a.example/|GET http://a.example/more|||",
+                sShow + "REGEX:(,api|GET http://a.example/api|||", sShow + "REGEX:(|GET http://a.example/api|||ShowOnlyURL");
         }
 
         [Fact]
@@ -303,7 +304,7 @@ namespace SimpleFilter.Tests
         public void HeatMapColoursByResponseTime()
         {
             foreach (var (iMs, sColour) in new[] { (-1, null), (0, "#87FFBA"), (1, "#C2FFDC"), (24, "#C2FFDC"), (25, "#E8FFF2"), (50, null), (299, null),
-                (300, "#FFFFD9"), (500, "#FF9CBD"), (750, "#FFE1E6"), (1249, "#FFE1E6"), (1250, "#FF1E00") })
+                (300, "#FFFFD9"), (500, "#FFE1E6"), (750, "#FF9CBD"), (1249, "#FF9CBD"), (1250, "#FF1E00") })
             {
                 Session oS = Make();
                 oS.Timers.FiddlerBeginRequest = DateTime.Now;

@@ -52,11 +52,11 @@ namespace SimpleFilter
             }
             else if (ts.TotalMilliseconds < 750)
             {
-                oS.oFlags["ui-backcolor"] = "#FF9CBD";
+                oS.oFlags["ui-backcolor"] = "#FFE1E6";
             }
             else if (ts.TotalMilliseconds < 1250)
             {
-                oS.oFlags["ui-backcolor"] = "#FFE1E6";
+                oS.oFlags["ui-backcolor"] = "#FF9CBD";
             }
             else
             {
