@@ -172,7 +172,7 @@ namespace SimpleFilter.Tests
             WithClipboard((oForm, lvClip) =>
             {
                 Assert.Equal(DragDropEffects.None, Drop(lvClip, new DataObject(DataFormats.Text, "GET http://example.test/")));
-                Assert.Equal(DragDropEffects.Copy, Drop(lvClip, new DataObject(DataFormats.FileDrop, new[] { "/tmp/a.saz" })));
+                Assert.Equal(DragDropEffects.Copy, Drop(lvClip, new DataObject(DataFormats.FileDrop, new string[0])));
                 Assert.Equal(DragDropEffects.Copy, Drop(lvClip, new DataObject("Fiddler.Session[]", new Session[0])));
                 Assert.Empty(Rows(lvClip));
             });

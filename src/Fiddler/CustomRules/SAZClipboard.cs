@@ -39,6 +39,14 @@ namespace SAZClipboard
         private void lvSessionClip_DragDrop(object sender, DragEventArgs e)
         {
             Session[] arrSessions = (Session[]) e.Data.GetData("Fiddler.Session[]");
+            if ((null == arrSessions) && e.Data.GetDataPresent(DataFormats.FileDrop))
+            {
+                foreach (string sFilename in (string[]) e.Data.GetData(DataFormats.FileDrop))
+                {
+                    AddSessionsToUI(Utilities.ReadSessionArchive(sFilename, true) ?? new Session[0]);
+                }
+                return;
+            }
             if ((null == arrSessions) || (arrSessions.Length < 1))
                 return;
             AddSessionsToUI(arrSessions);
