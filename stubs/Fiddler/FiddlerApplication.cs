@@ -176,6 +176,11 @@ namespace Fiddler
             lstWatchers.Add(new KeyValuePair<string, EventHandler<PrefChangeEventArgs>>(sPrefix, oHandler));
         }
 
+        public void RemoveWatcher(string sPrefix, EventHandler<PrefChangeEventArgs> oHandler)
+        {
+            lstWatchers.Remove(new KeyValuePair<string, EventHandler<PrefChangeEventArgs>>(sPrefix, oHandler));
+        }
+
         public string GetStringPref(string sName, string sDefault)
         {
             string sValue;

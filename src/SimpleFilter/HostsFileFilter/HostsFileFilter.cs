@@ -48,8 +48,12 @@ namespace HostsFile
         public void OnBeforeUnload()
         {
             bEnableRemapping = false;
+            FiddlerApplication.Prefs.RemoveWatcher(_S_PREFNAME, MyPrefChangeWatcher);
             FiddlerApplication.BeforeRequest -= this.DoRunRules;
-            dictRemapRules = dictRemapTailRules = null;
+            lock (oLock)
+            {
+                dictRemapRules = dictRemapTailRules = null;
+            }
         }
 
         private void MyPrefChangeWatcher(object sender, PrefChangeEventArgs oPCE)
@@ -208,8 +212,6 @@ namespace HostsFile
 
         private void DoRunRules(Session oSession)
         {
-            if (!bEnableRemapping || ((dictRemapRules.Count == 0) && (dictRemapTailRules.Count == 0))) return;
-
             /*
              * Test each session against each rule set in the following order:
              * 1.) http://example.com         === matches example.com
@@ -221,6 +223,7 @@ namespace HostsFile
              */
             lock (oLock)
             {
+                if (!bEnableRemapping || ((dictRemapRules.Count == 0) && (dictRemapTailRules.Count == 0))) return;
                 if (RemapIfMatchFound(dictRemapRules, oSession)) return;
                 if (RemapIfTailMatchFound(dictRemapTailRules, oSession)) return;
                 if (RemapIfPortRuleMatchFound(dictRemapRules, oSession)) return;
