@@ -172,10 +172,12 @@ namespace APITesting
             lblStatus.Text = "Preparing...";
 
             Fiddler.Session[] sessionTests = new Fiddler.Session[listTests.Count];
+            int[] arrIndices = new int[listTests.Count];
             int j = 0;
             foreach (ListViewItem oLVI in listTests)
             {
                 Fiddler.Session s = oLVI.Tag as Fiddler.Session;
+                arrIndices[j] = oLVI.Index;
                 sessionTests[j++] = s;
 
                 if (!s.oFlags.ContainsKey("api-testdisabled"))
@@ -213,9 +215,10 @@ namespace APITesting
 
                 ManualResetEvent oMRE = new ManualResetEvent(false);
 
-                foreach (ListViewItem aLVI in listTests)
+                for (int i = 0; i < listTests.Count; i++)
                 {
-                    Fiddler.Session oS = aLVI.Tag as Fiddler.Session;
+                    ListViewItem aLVI = listTests[i];
+                    Fiddler.Session oS = sessionTests[i];
 
                     if (oS.oFlags.ContainsKey("api-testdisabled"))
                     {
@@ -225,7 +228,7 @@ namespace APITesting
                     oMRE.Reset();
                     Fiddler.Session oNew;
                     StringDictionary hdrs = new StringDictionary();
-                    hdrs.Add("api-testitem", aLVI.Index.ToString());
+                    hdrs.Add("api-testitem", arrIndices[i].ToString());
                     hdrs.Add("ui-backcolor", "Azure");
 
                     oNew = FiddlerApplication.oProxy.SendRequest(oS.oRequest.headers, oS.requestBodyBytes, hdrs);
@@ -259,6 +262,7 @@ namespace APITesting
 
                     oMRE.WaitOne();
                 }
+                oMRE.Close();
 
                 if (null != tlrResults)
                 {
@@ -370,8 +374,12 @@ namespace APITesting
                         Regex oRE = new System.Text.RegularExpressions.Regex(sRegEx);
                         if (oRE.Match(sResponse).Success) return true;
                     }
-                    catch{}
-                    oS["api-lastfailreason"] = "Regular Expression Unmatched";
+                    catch (ArgumentException)
+                    {
+                        oOriginal["api-lastfailreason"] = "Invalid Regular Expression";
+                        return false;
+                    }
+                    oOriginal["api-lastfailreason"] = "Regular Expression Unmatched";
                     return false;
                 }
 
@@ -379,7 +387,7 @@ namespace APITesting
                 {
                     string sExact = sValidator.Substring(6);
                     if (sResponse.Contains(sExact)) return true;
-                    oS["api-lastfailreason"] = "Case-Sensitive String Unmatched";
+                    oOriginal["api-lastfailreason"] = "Case-Sensitive String Unmatched";
                     return false;
                 }
 
@@ -388,12 +396,12 @@ namespace APITesting
                     string sNot = sValidator.Substring(4);
 
                     if (!sResponse.OICContains(sNot)) return true;
-                    oS["api-lastfailreason"] = "Unexpected (NOT:) String Found";
+                    oOriginal["api-lastfailreason"] = "Unexpected (NOT:) String Found";
                     return false;
                 }
 
                 var bContains = sResponse.OICContains(sValidator);
-                if (!bContains) oS["api-lastfailreason"] = "Case-insensitive String Unmatched";
+                if (!bContains) oOriginal["api-lastfailreason"] = "Case-insensitive String Unmatched";
                 return bContains;
             }
         }

@@ -225,7 +225,7 @@ namespace SimpleFilter.Tests
 
                 string[] arrResults = Run(lv);
                 Assert.Equal(new[] { "PASS" }.Concat(arrCases.Select(arrCase => arrCase[3] == "PASS" ? "PASS" : "FAIL")), arrResults);
-                Assert.Equal(arrCases.Select(arrCase => arrCase[3]), Handlers.tlrLast.Skip(1).Select(oR => oR.bPassed ? "PASS" : oR.oResult["api-lastfailreason"] ?? oR.oBaseline["api-lastfailreason"] ?? ""));
+                Assert.Equal(arrCases.Select(arrCase => arrCase[3]), Handlers.tlrLast.Skip(1).Select(oR => oR.bPassed ? "PASS" : oR.oBaseline["api-lastfailreason"] ?? ""));
                 RemoveSessions(oServer);
             }
         }
