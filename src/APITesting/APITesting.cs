@@ -30,7 +30,7 @@ namespace APITesting
             delegate(object o, System.EventArgs s)
             {
                 _PrepareTab();
-            }); ;
+            });
         }
         private void _PrepareTab()
         {

@@ -67,7 +67,7 @@ namespace AutoSaver
                 FiddlerApplication.UI.tabsViews.TabPages.Add(oPage);
                 oPage.ImageKey = "AutoSave.Off";
 
-                // Add On state image (reuse var)
+                // Add On state image
                 img = System.Drawing.Image.FromStream(
                     Assembly.GetExecutingAssembly().GetManifestResourceStream("SimpleFilter.16x16On.png"));
                 FiddlerApplication.UI.imglSessionIcons.Images.Add("AutoSave.On", img);

@@ -207,7 +207,7 @@ namespace HostsFile
                     return true;
                 }
             }
-            return false; ;
+            return false;
         }
 
         private void DoRunRules(Session oSession)

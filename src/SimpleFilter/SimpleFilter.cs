@@ -10,7 +10,7 @@ using Fiddler;
 
 namespace SimpleFilter
 {
-    public class SimpleFilter : Fiddler.IAutoTamper3    // Ensure class is public
+    public class SimpleFilter : Fiddler.IAutoTamper3
     {
         // Filtering rules
         internal static FiltersObject oFilters = new FiltersObject();
