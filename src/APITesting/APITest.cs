@@ -634,9 +634,9 @@ namespace APITesting
 
         private void actHistoryRemoveSelected()
         {
-            foreach (var oSess in lvTests.SelectedItems)
+            foreach (ListViewItem oLVI in lvTests.SelectedItems)
             {
-                ((ListViewItem)oSess).Remove();
+                oLVI.Remove();
             }
 
             if (lvTests.FocusedItem != null)
@@ -671,9 +671,9 @@ namespace APITesting
         private void actSelectAllTests()
         {
             lvTests.BeginUpdate();
-            foreach (var oSess in lvTests.Items)
+            foreach (ListViewItem oLVI in lvTests.Items)
             {
-                ((ListViewItem)oSess).Selected = true;
+                oLVI.Selected = true;
             }
             lvTests.EndUpdate();
         }
@@ -748,9 +748,9 @@ namespace APITesting
         private void miExamineTest_Click(object sender, EventArgs e)
         {
             Fiddler.FiddlerApplication.oTelemetry.TrackFeature("APITest", "Inspect baseline", null);
-            foreach (var Lvi in lvTests.SelectedItems)
+            foreach (ListViewItem oLVI in lvTests.SelectedItems)
             {
-                Fiddler.Session oSess = ((ListViewItem)Lvi).Tag as Fiddler.Session;
+                Fiddler.Session oSess = oLVI.Tag as Fiddler.Session;
                 oSess.actInspectInNewWindow();
             }
         }

@@ -94,9 +94,8 @@ namespace SAZClipboard
 
                 case Keys.Delete:
                     if (lvSessionClip.SelectedItems.Count<1) return;
-                    var oSelected = lvSessionClip.SelectedItems;
                     lvSessionClip.BeginUpdate();
-                    foreach(var oLVI in oSelected) ((ListViewItem)oLVI).Remove();
+                    foreach(ListViewItem oLVI in lvSessionClip.SelectedItems) oLVI.Remove();
                     lvSessionClip.EndUpdate();
                     if (lvSessionClip.FocusedItem != null) lvSessionClip.FocusedItem.Selected = true;
                     e.SuppressKeyPress = e.Handled = true;
