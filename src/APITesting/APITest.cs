@@ -505,17 +505,17 @@ namespace APITesting
             string sFlagVal = (lvTests.SelectedItems[0].Tag as Fiddler.Session).oFlags["api-validator"] ?? String.Empty;
 
             // User is choosing a validator to apply
-            string sName = Fiddler.frmPrompt.GetUserString("Set Validator", "Enter validation expression for response body. Syntax:\n{CODE}\tMatch status code\n{BODY}\tMatch status & body\nREGEX:\tRegular Expression on body\nEXACT:\tCase-sensitive body\nNOT:\tBody does not contain", sFlagVal, true);
-            if (null == sName) return;
+            string sValidator = Fiddler.frmPrompt.GetUserString("Set Validator", "Enter validation expression for response body. Syntax:\n{CODE}\tMatch status code\n{BODY}\tMatch status & body\nREGEX:\tRegular Expression on body\nEXACT:\tCase-sensitive body\nNOT:\tBody does not contain", sFlagVal, true);
+            if (null == sValidator) return;
 
             // common case
             lvTests.BeginUpdate();
             foreach (ListViewItem oItem in lvTests.SelectedItems)
             {
                 Fiddler.Session oS = oItem.Tag as Fiddler.Session;
-                if (sName.Length > 0)
+                if (sValidator.Length > 0)
                 {
-                    oS.oFlags["api-validator"] = sName;
+                    oS.oFlags["api-validator"] = sValidator;
                     RefreshTest(oItem);
                 }
                 else

@@ -183,23 +183,23 @@ namespace HostsFile
             return false;
         }
 
-        private static Boolean RemapIfPortRuleMatchFound(Dictionary<string, NewTargetTuple> sdRules, Session oS)
+        private static Boolean RemapIfPortRuleMatchFound(Dictionary<string, NewTargetTuple> dictRules, Session oS)
         {
             string sHostname = String.Format("{0}:{1}", oS.hostname, oS.port);
-            if (sdRules.ContainsKey(sHostname))
+            if (dictRules.ContainsKey(sHostname))
             {
-                _ApplyOverride(oS, sdRules[sHostname]);
+                _ApplyOverride(oS, dictRules[sHostname]);
                 return true;
             }
             return false;
         }
 
-        private static Boolean RemapIfTailPortRuleMatchFound(Dictionary<string, NewTargetTuple> sdRules, Session oS)
+        private static Boolean RemapIfTailPortRuleMatchFound(Dictionary<string, NewTargetTuple> dictRules, Session oS)
         {
-            if (sdRules.Count < 1) return false;
+            if (dictRules.Count < 1) return false;
             
             string sHostname = String.Format("{0}:{1}", oS.hostname, oS.port);
-            foreach (KeyValuePair<string, NewTargetTuple> kvp in sdRules)
+            foreach (KeyValuePair<string, NewTargetTuple> kvp in dictRules)
             {
                 if (sHostname.EndsWith(kvp.Key))
                 {

@@ -48,7 +48,7 @@ namespace HostsFile
             Utilities.LaunchHyperlink(CONFIG.GetUrl("REDIR")+"HOSTS");
         }
 
-        private void cbxEnable_CheckedChanged(object sender, EventArgs e)
+        private void cbEnable_CheckedChanged(object sender, EventArgs e)
         {
             lnkImport.Enabled = txtHostList.Enabled = cbEnable.Checked;
         }
@@ -198,7 +198,7 @@ namespace HostsFile
             this.cbEnable.TabIndex = 0;
             this.cbEnable.Text = "Enable remapping of requests for one host to a different host or IP, overriding DNS.";
             this.cbEnable.UseVisualStyleBackColor = true;
-            this.cbEnable.CheckedChanged += new System.EventHandler(this.cbxEnable_CheckedChanged);
+            this.cbEnable.CheckedChanged += new System.EventHandler(this.cbEnable_CheckedChanged);
             // 
             // lblHelpText
             // 

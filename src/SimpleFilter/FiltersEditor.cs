@@ -349,15 +349,15 @@ namespace SimpleFilter
             if (txtSetRequestHeader.Text.Contains(":"))
             {
                 // Helper for entering Header:Value format
-                string hn = txtSetRequestHeader.Text;
-                string hv = Utilities.TrimAfter(hn, ':').Trim();
-                string val = Utilities.TrimBefore(hn, ':').Trim();
+                string sHeaderLine = txtSetRequestHeader.Text;
+                string sName = Utilities.TrimAfter(sHeaderLine, ':').Trim();
+                string sValue = Utilities.TrimBefore(sHeaderLine, ':').Trim();
 
-                if (val.Length > 0)
+                if (sValue.Length > 0)
                 {
-                    txtSetRequestHeaderValue.Text = val;
+                    txtSetRequestHeaderValue.Text = sValue;
                 }
-                txtSetRequestHeader.Text = hv;
+                txtSetRequestHeader.Text = sName;
                 txtSetRequestHeaderValue.Focus();
             }
             SimpleFilter.oFilters.sSetRequestHeader = txtSetRequestHeader.Text;
@@ -377,15 +377,15 @@ namespace SimpleFilter
             if (txtSetResponseHeader.Text.Contains(":"))
             {
                 // Helper for entering Header:Value format
-                string hn = txtSetResponseHeader.Text;
-                string hv = Utilities.TrimAfter(hn, ':').Trim();
-                string val = Utilities.TrimBefore(hn, ':').Trim();
+                string sHeaderLine = txtSetResponseHeader.Text;
+                string sName = Utilities.TrimAfter(sHeaderLine, ':').Trim();
+                string sValue = Utilities.TrimBefore(sHeaderLine, ':').Trim();
 
-                if (val.Length > 0)
+                if (sValue.Length > 0)
                 {
-                    txtSetResponseHeaderValue.Text = val;
+                    txtSetResponseHeaderValue.Text = sValue;
                 }
-                txtSetResponseHeader.Text = hv;
+                txtSetResponseHeader.Text = sName;
                 txtSetResponseHeaderValue.Focus();
             }
             SimpleFilter.oFilters.sSetResponseHeader = txtSetResponseHeader.Text;
