@@ -852,8 +852,7 @@ namespace APITesting
 
         private System.IO.Stream SetDocStream(string resourceName)
         {
-            var assembly = Assembly.GetExecutingAssembly();
-            return assembly.GetManifestResourceStream(resourceName);
+            return Assembly.GetExecutingAssembly().GetManifestResourceStream(resourceName);
         }
 
         //General Dispose method
